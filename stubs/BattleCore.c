@@ -400,6 +400,115 @@ int BattleCoreStub_Set(int player_no, const char *field, const char *values)
     return 1;
 }
 
+/* ---- Players (jobs 2 to 8) ---- */
+
+#define PLAYER_GET(type, name, value) \
+    type BattleCorePlayerInterface_##name(int player_no) { Player *p = player(player_no); return p ? (value) : 0; }
+PLAYER_GET(float, GetLife, p->info.life)
+PLAYER_GET(float, GetLifeMax, p->info.life_max)
+PLAYER_GET(float, GetLifeExtra, p->life_extra)
+PLAYER_GET(int, GetRarity, p->rarity)
+PLAYER_GET(int, GetLevel, p->level)
+PLAYER_GET(int, GetCharaVariation, p->chara_variation)
+PLAYER_GET(float, GetCharacterAttribute, p->attribute)
+PLAYER_GET(const char *, GetPlayerName, p->name)
+PLAYER_GET(int, GetCharacterID, p->character_id)
+PLAYER_GET(int, GetModelVisible, p->model_visible)
+PLAYER_GET(unsigned, GetModelFlag, p->model_flag)
+PLAYER_GET(int, GetHedronVisible, p->hedron_visible)
+PLAYER_GET(int, GetSpecialAttackPoint, p->special_attack_point)
+PLAYER_GET(int, GetSpecialAttackPointMax, p->special_attack_point_max)
+PLAYER_GET(int, GetComboNum, p->info.combo_num)
+PLAYER_GET(int, GetChainNum, p->info.chain_num)
+PLAYER_GET(int, GetWazaRushNum, p->info.wazarush_num)
+PLAYER_GET(int, IsRage, p->rage)
+PLAYER_GET(float, GetEnemyDistance, p->enemy_distance)
+PLAYER_GET(float, GetWallDistance, p->wall_distance)
+PLAYER_GET(int, GetRecoveryFrame, p->recovery_frame)
+PLAYER_GET(int, GetJuggleFrame, p->juggle_frame)
+PLAYER_GET(int, GetWinRoundCount, p->win_round_count)
+PLAYER_GET(int, GetWinRoundCountMax, p->win_round_count_max)
+PLAYER_GET(const char *, GetMotheadName, p->info.hdr_name)
+PLAYER_GET(const char *, GetKeyDumpData, p->key_dump)
+PLAYER_GET(int, GetWazaCardNum, p->card_num)
+
+/* An array and its count; null and zero for an unknown player or an empty array. */
+#define PLAYER_ARRAY(name, array, count) \
+    void *BattleCorePlayerInterface_##name(int player_no, int *num) \
+    { \
+        Player *p = player(player_no); \
+        *num = p ? p->count : 0; \
+        return *num > 0 ? (void *)p->array : NULL; \
+    }
+PLAYER_ARRAY(GetCharacterMatrix, matrix, matrix_num)
+PLAYER_ARRAY(GetCharacterTransform, transform, transform_num)
+PLAYER_ARRAY(GetWazaCardArray, card, card_num)
+PLAYER_ARRAY(GetDamageArray, damage, damage_num)
+PLAYER_ARRAY(GetFlagArray, flag, flag_num)
+PLAYER_ARRAY(GetMotheadNameList, mothead_list, mothead_list_num)
+PLAYER_ARRAY(GetHitObjectInfo, hit, hit_num)
+
+int BattleCorePlayerInterface_GetMatrixHierarchy(int player_no, int *outbuf, int bufnum)
+{
+    Player *p = player(player_no);
+    int num = p ? (p->parent_num < bufnum ? p->parent_num : bufnum) : 0;
+    for (int i = 0; i < num; ++i)
+        outbuf[i] = p->parent[i];
+    return num;
+}
+
+const char *BattleCorePlayerInterface_GetBoneName(int player_no, int index)
+{
+    Player *p = player(player_no);
+    return p && index >= 0 && index < p->bone_name_num ? p->bone_name[index] : NULL;
+}
+
+WazaCardInfo *BattleCorePlayerInterface_GetWazaCardInfo(int player_no, int index)
+{
+    Player *p = player(player_no);
+    return p && index >= 0 && index < p->card_num ? &p->card[index] : NULL;
+}
+
+BuffInfo *BattleCorePlayerInterface_GetBuffInfo(int player_no, int index)
+{
+    Player *p = player(player_no);
+    return p && index >= 0 && index < BUFF_NUM ? &p->buff[index] : NULL;
+}
+
+void BattleCorePlayerInterface_GetFresnelColor(int player_no, Color *col)
+{
+    Player *p = player(player_no);
+    *col = p ? p->fresnel : (Color){ 0 };
+}
+
+int BattleCorePlayerInterface_GetPlayerInfo(int player_no, PlayerInfo *outbuf)
+{
+    Player *p = player(player_no);
+    if (!p)
+        return 0;
+    *outbuf = p->info;
+    outbuf->flag_info = p->flag_info;
+    outbuf->mode_info = p->mode_info;
+    outbuf->int_info = p->int_info;
+    outbuf->float_info = p->float_info;
+    return 1;
+}
+
+void BattleCorePlayerInterface_SetHitObjectInfo(int player_no, HitObjectInfo hitobj)
+{
+    Player *p = player(player_no);
+    int i = 0;
+    if (!p)
+        return;
+    while (i < p->hit_num && !(p->hit[i].group_no == hitobj.group_no && p->hit[i].index_no == hitobj.index_no))
+        ++i;
+    if (i == MAX_RECORDS)
+        return;
+    p->hit[i] = hitobj;
+    if (i == p->hit_num)
+        ++p->hit_num;
+}
+
 /* ---- The game (jobs 9 to 11) ---- */
 
 float BattleCoreGameInfoInterface_getBattleTime(void) { return game.battle_time; }

@@ -22,6 +22,18 @@ namespace ZalviDor.BattleCore.Tests
         {
             Assert.Equal(1, BattleCoreStub_Set(player_no, field, values));
         }
+
+        /// <summary>
+        /// Sets each "field values" line.
+        /// </summary>
+        public static void SetEach(int player_no, string[] lines)
+        {
+            foreach (string line in lines)
+            {
+                int space = line.IndexOf(' ');
+                Set(player_no, line[..space], line[(space + 1)..]);
+            }
+        }
     }
 
     /// <summary>
