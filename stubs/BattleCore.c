@@ -516,3 +516,102 @@ float BattleCoreGameInfoInterface_getGameSpeed(void) { return game.game_speed; }
 void BattleCoreGameInfoInterface_setGameSpeed(float speed) { game.game_speed = speed; }
 int BattleCoreGameInfoInterface_isGamePaused(void) { return game.paused; }
 int BattleCoreGameInfoInterface_canGamePause(void) { return game.can_pause; }
+int BattleCoreGameInfoInterface_getWinnerPlayerNo(void) { return game.winner; }
+int BattleCoreGameInfoInterface_getRoundNo(void) { return game.round; }
+void BattleCoreGameInfoInterface_getGamePlayLog(GamePlayLog *log) { *log = game.play_log; }
+
+/* The GL strings are readable between the Construct and the Destruct render events. */
+static void gles_event(int event_id) { game.gl_constructed = event_id == GLES_CONSTRUCT; }
+void *BattleCoreGameInfoInterface_GLES_RegisterEventFunc(void) { return (void *)gles_event; }
+const char *BattleCoreGameInfoInterface_GLES_GetVendor(void) { return game.gl_constructed ? game.gl_vendor : NULL; }
+const char *BattleCoreGameInfoInterface_GLES_GetRenderer(void) { return game.gl_constructed ? game.gl_renderer : NULL; }
+const char *BattleCoreGameInfoInterface_GLES_GetVersion(void) { return game.gl_constructed ? game.gl_version : NULL; }
+const char *BattleCoreGameInfoInterface_GLES_GetExtensions(void) { return game.gl_constructed ? game.gl_extensions : NULL; }
+
+/* ---- CPU AI (job 9) ---- */
+
+static struct {
+    CpuAIInfo info;
+    CommandData *command;
+    ActionData *action;
+    CpuAIManagementData *management;
+    CpuAICharacterData *character;
+    int command_num, action_num, management_num, character_num;
+    int cpu_player, ai_group_id, action_group_id, command_id, action_found;
+} ai;
+
+static void *copy_table(void *table, int *num, const void *rows, int row_num, size_t row_size, const char *name)
+{
+    free(table);
+    table = malloc(row_num > 0 ? row_num * row_size : 1);
+    *num = row_num > 0 ? row_num : 0;
+    memcpy(table, rows, *num * row_size);
+    output_tty("CpuAI_Setup%s: %d rows", name, *num);
+    return table;
+}
+
+void BattleCoreGameInfoInterface_CpuAI_SetupCpuAIInfo(const CpuAIInfo *info)
+{
+    ai.info = *info;
+    output_tty("CpuAI_SetupCpuAIInfo: distance %g, counter card delay %d-%d, counter right back %d%%", info->distance,
+               info->counter_card_delay_min, info->counter_card_delay_max, info->counter_right_back_percent);
+}
+
+void BattleCoreGameInfoInterface_CpuAI_SetupCommandDB(const CommandData *rows, int num)
+{
+    ai.command = copy_table(ai.command, &ai.command_num, rows, num, sizeof *rows, "CommandDB");
+}
+
+void BattleCoreGameInfoInterface_CpuAI_SetupActionDB(const ActionData *rows, int num)
+{
+    ai.action = copy_table(ai.action, &ai.action_num, rows, num, sizeof *rows, "ActionDB");
+}
+
+void BattleCoreGameInfoInterface_CpuAI_SetupCpuAIManagementDB(const CpuAIManagementData *rows, int num)
+{
+    ai.management = copy_table(ai.management, &ai.management_num, rows, num, sizeof *rows, "CpuAIManagementDB");
+}
+
+void BattleCoreGameInfoInterface_CpuAI_SetupCharacterDB(const CpuAICharacterData *rows, int num)
+{
+    ai.character = copy_table(ai.character, &ai.character_num, rows, num, sizeof *rows, "CharacterDB");
+}
+
+/* Makes player_no the CPU player; an id that no row has leaves -1 and no action. */
+int BattleCorePlayerInterface_ChangeAI(int player_no, int cpu_management_id, int action_set_id)
+{
+    if (!player(player_no))
+        return 0;
+    ai.cpu_player = player_no;
+    ai.ai_group_id = ai.action_group_id = ai.command_id = -1;
+    ai.action_found = 0;
+    for (int i = 0; i < ai.management_num && ai.ai_group_id == -1; ++i)
+        if (ai.management[i].id == cpu_management_id)
+            ai.ai_group_id = ai.management[i].cpu_management_group_id;
+    for (int i = 0; i < ai.action_num && !ai.action_found; ++i)
+        if (ai.action[i].action_set_id == action_set_id) {
+            ai.action_group_id = ai.action[i].action_group_id;
+            ai.command_id = ai.action[i].having_command_id;
+            ai.action_found = 1;
+        }
+    return ai.action_found;
+}
+
+int BattleCorePlayerInterface_SetCpuPlayerInputValid(int player_no, int isValid)
+{
+    Player *p = player(player_no);
+    if (p)
+        p->cpu_input_valid = isValid;
+    return p != NULL;
+}
+
+int BattleCorePlayerInterface_GetCurrentAIGroupId(void) { return ai.ai_group_id; }
+int BattleCorePlayerInterface_GetCurrentActionGroupId(void) { return ai.action_group_id; }
+int BattleCorePlayerInterface_GetCurrentCommandId(void) { return ai.command_id; }
+int BattleCorePlayerInterface_GetActionPlaying(void) { return ai.action_found && players[ai.cpu_player].cpu_input_valid; }
+
+int BattleCorePlayerInterface_GetWazaCardType(int cardIndex)
+{
+    const Player *p = &players[ai.cpu_player];
+    return cardIndex >= 0 && cardIndex < p->card_num ? p->card[cardIndex].waza_type : 0;
+}
