@@ -615,3 +615,170 @@ int BattleCorePlayerInterface_GetWazaCardType(int cardIndex)
     const Player *p = &players[ai.cpu_player];
     return cardIndex >= 0 && cardIndex < p->card_num ? p->card[cardIndex].waza_type : 0;
 }
+
+/* ---- Bluetooth versus (job 12): a loopback device that finds itself and talks to itself ---- */
+
+static struct {
+    void (*on_error_dialog_shown)(int);
+    void (*on_invitation_received)(const char *, int);
+    void (*on_rematch_dialog_shown)(void);
+    void (*on_menu_fight_clicked)(void);
+    void (*on_prefighter_info_received)(BluetoothPrefighterInfo);
+} bt_delegates;
+
+static struct {
+    int device_num, browsing, invited, connected, user_checked, rematch, error;
+    int delay_frame, max_reserved_frames, room_index;
+    char name[64], debug[128];
+    int name_size;
+    unsigned char packet[PACKET_MAX][PACKET_SIZE];
+    int packet_size[PACKET_MAX], sent, delivered, read;
+} bt;
+
+#define BT_SETTER(name, member) \
+    void BattleCoreGameInfoInterface_SetDelegate_##name(void *func) { *(void **)&bt_delegates.member = func; }
+BT_SETTER(OnErrorDialogShown, on_error_dialog_shown)
+BT_SETTER(OnInvitationReceived, on_invitation_received)
+BT_SETTER(OnRematchDialogShownDelegate, on_rematch_dialog_shown)
+BT_SETTER(OnMenuFightClickedDelegate, on_menu_fight_clicked)
+BT_SETTER(OnPrefighterInfoReceivedDelegate, on_prefighter_info_received)
+
+#define BT_CALL(member, ...) do { if (bt_delegates.member) bt_delegates.member(__VA_ARGS__); } while (0)
+
+void BattleCoreGameInfoInterface_Bluetooth_Initialize(void)
+{
+    memset(&bt, 0, sizeof bt);
+    output_tty("Bluetooth_Initialize");
+}
+
+void BattleCoreGameInfoInterface_Bluetooth_Cleanup(void)
+{
+    memset(&bt, 0, sizeof bt);
+    output_tty("Bluetooth_Cleanup");
+}
+
+void BattleCoreGameInfoInterface_Bluetooth_SetVersion(const char *version)
+{
+    output_tty("Bluetooth_SetVersion: %s", version);
+}
+
+void BattleCoreGameInfoInterface_Bluetooth_SetDisplayName(const char *name, int size)
+{
+    bt.name_size = size < 0 ? 0 : size < (int)sizeof bt.name ? size : (int)sizeof bt.name;
+    memcpy(bt.name, name, bt.name_size);
+}
+
+void BattleCoreGameInfoInterface_Bluetooth_Search(void) { bt.browsing = 1; bt.device_num = 1; }
+void BattleCoreGameInfoInterface_Bluetooth_GetChildDeviceList(void) { bt.device_num = 1; }
+int BattleCoreGameInfoInterface_Bluetooth_GetDeviceInfoNum(void) { return bt.device_num; }
+
+int BattleCoreGameInfoInterface_Bluetooth_StopBrowsing(void)
+{
+    int was_browsing = bt.browsing;
+    bt.browsing = 0;
+    return was_browsing;
+}
+
+const char *BattleCoreGameInfoInterface_Bluetooth_GetDeviceInfo(int index, int *size)
+{
+    int found = index >= 0 && index < bt.device_num;
+    *size = found ? bt.name_size : 0;
+    return found ? bt.name : NULL;
+}
+
+void BattleCoreGameInfoInterface_Bluetooth_SendInvitationToChild(int index)
+{
+    if (index < 0 || index >= bt.device_num)
+        return;
+    bt.invited = 1;
+    BT_CALL(on_invitation_received, bt.name, bt.name_size);
+}
+
+void BattleCoreGameInfoInterface_Bluetooth_AcceptInvitation(void)
+{
+    bt.connected = bt.invited;
+    bt.invited = 0;
+}
+
+void BattleCoreGameInfoInterface_Bluetooth_DenayInvitation(void) { bt.invited = 0; }
+void BattleCoreGameInfoInterface_Bluetooth_Cancel(void) { bt.invited = 0; bt.browsing = 0; }
+int BattleCoreGameInfoInterface_Bluetooth_IsConnected(void) { return bt.connected; }
+int BattleCoreGameInfoInterface_Bluetooth_CheckAuth(void) { return bt.connected; }
+
+void BattleCoreGameInfoInterface_Bluetooth_SendUserCheckPacket(void) { bt.user_checked = 1; }
+int BattleCoreGameInfoInterface_Bluetooth_CheckUser(void) { return bt.user_checked; }
+void BattleCoreGameInfoInterface_Bluetooth_ResetUserCheck(void) { bt.user_checked = 0; }
+
+/* A sent packet arrives at the next Update. */
+void BattleCoreGameInfoInterface_Bluetooth_SendPacket(const void *buffer, int buffer_size)
+{
+    if (bt.sent == PACKET_MAX || buffer_size < 0 || buffer_size > PACKET_SIZE)
+        return;
+    memcpy(bt.packet[bt.sent], buffer, buffer_size);
+    bt.packet_size[bt.sent++] = buffer_size;
+}
+
+void BattleCoreGameInfoInterface_Bluetooth_Update(void) { bt.delivered = bt.sent; }
+
+const void *BattleCoreGameInfoInterface_Bluetooth_GetPacket(int *result, int *size)
+{
+    if (bt.read == bt.delivered) {
+        *result = *size = 0;
+        return NULL;
+    }
+    const unsigned char *packet = bt.packet[bt.read];
+    *result = 1;
+    *size = bt.packet_size[bt.read++];
+    if (bt.read == bt.sent)
+        bt.read = bt.delivered = bt.sent = 0;
+    return packet;
+}
+
+void BattleCoreGameInfoInterface_SendPrefighterInfo(int chara_id, int rarity, int attribute, float power, float life, int level, const int *card_type)
+{
+    BluetoothPrefighterInfo info = { chara_id, rarity, attribute, power, life, level, { 0 } };
+    for (int i = 0; i < CARD_MAX; ++i)
+        info.waza_type[i] = (short)card_type[i];
+    BT_CALL(on_prefighter_info_received, info);
+}
+
+void BattleCoreGameInfoInterface_Bluetooth_SendMenuFightClickPacket(int mode)
+{
+    (void)mode;
+    BT_CALL(on_menu_fight_clicked);
+}
+
+void BattleCoreGameInfoInterface_Bluetooth_SendRematch(int mode)
+{
+    (void)mode;
+    bt.rematch = 1;
+    BT_CALL(on_rematch_dialog_shown);
+}
+
+int BattleCoreGameInfoInterface_Bluetooth_IsRematch(void) { return bt.rematch; }
+void BattleCoreGameInfoInterface_Bluetooth_OnRematchEndClicked(void) { bt.rematch = 0; }
+
+void BattleCoreGameInfoInterface_Bluetooth_Disconnect(void)
+{
+    bt.connected = 0;
+    bt.error = BLUETOOTH_ERROR_DISCONNECTED;
+    BT_CALL(on_error_dialog_shown, bt.error);
+}
+
+void BattleCoreGameInfoInterface_Bluetooth_OnErrorDialogClicked(void) { bt.error = 0; }
+void BattleCoreGameInfoInterface_Bluetooth_SetDelayFrame(int value) { bt.delay_frame = value; }
+void BattleCoreGameInfoInterface_Bluetooth_SetMaxReservedFrames(int value) { bt.max_reserved_frames = value; }
+void BattleCoreGameInfoInterface_Bluetooth_SetRoomIndex(int index) { bt.room_index = index; }
+int BattleCoreGameInfoInterface_Bluetooth_GetStageId(void) { return game.stage_id; }
+
+/* Line 0 is the only debug line: the settings and the error. */
+const char *BattleCoreGameInfoInterface_Bluetooth_GetDebugString(int index, int *size)
+{
+    if (index != 0) {
+        *size = 0;
+        return NULL;
+    }
+    *size = snprintf(bt.debug, sizeof bt.debug, "delay %d, reserved frames %d, room %d, error %d",
+                     bt.delay_frame, bt.max_reserved_frames, bt.room_index, bt.error);
+    return bt.debug;
+}
