@@ -191,12 +191,11 @@ namespace ZalviDor.BattleCore
         private static extern IntPtr BattleCorePlayerInterface_GetWazaCardInfo(int player_no, int index);
         public WazaCardInfo getWazaCardInfo(int index)
         {
-            // The card slots are allocated once from the card count at first use and never
-            // resized, so an index at or past that first count throws even when the native side
-            // accepts it.
-            if (m_waza_card_info == null)
+            // The card slots are allocated from the card count and again whenever the count grows
+            // past them.
+            int waza_card_num = BattleCorePlayerInterface_GetWazaCardNum(m_player_no);
+            if (m_waza_card_info == null || m_waza_card_info.Length < waza_card_num)
             {
-                int waza_card_num = BattleCorePlayerInterface_GetWazaCardNum(m_player_no);
                 if (waza_card_num > 0)
                 {
                     m_waza_card_info = new WazaCardInfo[waza_card_num];
@@ -725,10 +724,10 @@ namespace ZalviDor.BattleCore
                     }
                 }
 
-                // Only the flag count is compared; the mode, int and float arrays are rebuilt only
-                // when the flag count changes, so those three counts are assumed to stay the same
-                // whenever the flag count does.
-                if (info.flag_info == null || info.flag_info.Length != pinfo.flag_info_num)
+                // The four arrays are rebuilt together when any of their counts changes.
+                if (info.flag_info == null || info.flag_info.Length != pinfo.flag_info_num
+                    || info.mode_info.Length != pinfo.mode_info_num || info.int_info.Length != pinfo.int_info_num
+                    || info.float_info.Length != pinfo.float_info_num)
                 {
                     info.flag_info = new PlayerInfo.FlagInfo[pinfo.flag_info_num];
                     info.mode_info = new PlayerInfo.ModeInfo[pinfo.mode_info_num];
