@@ -106,7 +106,7 @@ static Player *player(int player_no)
     return player_no == 0 || player_no == 1 ? &players[player_no] : NULL;
 }
 
-/* ---- The engine's external interface (job 1) ---- */
+/* ---- The engine's external interface ---- */
 
 static struct {
     int started;
@@ -400,7 +400,7 @@ int BattleCoreStub_Set(int player_no, const char *field, const char *values)
     return 1;
 }
 
-/* ---- Players (jobs 2 to 8) ---- */
+/* ---- Players ---- */
 
 #define PLAYER_GET(type, name, value) \
     type BattleCorePlayerInterface_##name(int player_no) { Player *p = player(player_no); return p ? (value) : 0; }
@@ -509,7 +509,7 @@ void BattleCorePlayerInterface_SetHitObjectInfo(int player_no, HitObjectInfo hit
         ++p->hit_num;
 }
 
-/* ---- The game (jobs 9 to 11) ---- */
+/* ---- The game ---- */
 
 float BattleCoreGameInfoInterface_getBattleTime(void) { return game.battle_time; }
 float BattleCoreGameInfoInterface_getGameSpeed(void) { return game.game_speed; }
@@ -528,7 +528,7 @@ const char *BattleCoreGameInfoInterface_GLES_GetRenderer(void) { return game.gl_
 const char *BattleCoreGameInfoInterface_GLES_GetVersion(void) { return game.gl_constructed ? game.gl_version : NULL; }
 const char *BattleCoreGameInfoInterface_GLES_GetExtensions(void) { return game.gl_constructed ? game.gl_extensions : NULL; }
 
-/* ---- CPU AI (job 9) ---- */
+/* ---- CPU AI ---- */
 
 static struct {
     CpuAIInfo info;
@@ -616,7 +616,7 @@ int BattleCorePlayerInterface_GetWazaCardType(int cardIndex)
     return cardIndex >= 0 && cardIndex < p->card_num ? p->card[cardIndex].waza_type : 0;
 }
 
-/* ---- Bluetooth versus (job 12): a loopback device that finds itself and talks to itself ---- */
+/* ---- Bluetooth versus: a loopback device that finds itself and talks to itself ---- */
 
 static struct {
     void (*on_error_dialog_shown)(int);
