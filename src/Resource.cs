@@ -44,24 +44,24 @@ namespace ZalviDor.BattleCore
 		public const uint DR_RESOURCE_TYPE_SHADER                 = 0x10000002;
 		public const uint DR_RESOURCE_TYPE_HIT                    = 0x10000005;
 		public const uint DR_RESOURCE_TYPE_NAVI                   = 0x10000006;
-		public const uint DR_RESOURCE_TYPE_EFFECT                 = (uint)0x10000008u;
-        public const uint DR_RESOURCE_TYPE_EFFECT_TEXTURE = (uint)0x10000009u;
-        public const uint DR_RESOURCE_TYPE_XTAL = (uint)0x1000000au;
-        public const uint DR_RESOURCE_TYPE_FONT = (uint)0x1000000bu;
-        public const uint DR_RESOURCE_TYPE_VAG = (uint)0x1000000cu;
-        public const uint DR_RESOURCE_TYPE_LUMEN = (uint)0x1000000du;
-        public const uint DR_RESOURCE_TYPE_RPC = (uint)0x1000000eu;
-        public const uint DR_RESOURCE_TYPE_LUA = (uint)0x1000000fu;
-        public const uint DR_RESOURCE_TYPE_SOUND_CONFIG = (uint)0x10000010u;
-        public const uint DR_RESOURCE_TYPE_SOUND_BANK = (uint)0x10000011u;
-        public const uint DR_RESOURCE_TYPE_IGC_CURVE = (uint)0x10000012u;
-        public const uint DR_RESOURCE_TYPE_MODEL_BLEND_TARGET = (uint)0x10000015u;
-        public const uint DR_RESOURCE_TYPE_BULLET = (uint)0x10000016u;
-        public const uint DR_RESOURCE_TYPE_BONE_OFFSET = (uint)0x10000017u;
-        public const uint DR_RESOURCE_TYPE_EFFECT_SHADER = (uint)0x10000018u;
-        public const uint DR_RESOURCE_TYPE_MATERIAL = (uint)0x10000019u;
-        public const uint DR_RESOURCE_TYPE_EFFECT_MODEL = (uint)0x1000001au;
-        public const uint DR_RESOURCE_TYPE_LMA = (uint)0x1000001bu;
+		public const uint DR_RESOURCE_TYPE_EFFECT                 = 0x10000008u;
+        public const uint DR_RESOURCE_TYPE_EFFECT_TEXTURE = 0x10000009u;
+        public const uint DR_RESOURCE_TYPE_XTAL = 0x1000000au;
+        public const uint DR_RESOURCE_TYPE_FONT = 0x1000000bu;
+        public const uint DR_RESOURCE_TYPE_VAG = 0x1000000cu;
+        public const uint DR_RESOURCE_TYPE_LUMEN = 0x1000000du;
+        public const uint DR_RESOURCE_TYPE_RPC = 0x1000000eu;
+        public const uint DR_RESOURCE_TYPE_LUA = 0x1000000fu;
+        public const uint DR_RESOURCE_TYPE_SOUND_CONFIG = 0x10000010u;
+        public const uint DR_RESOURCE_TYPE_SOUND_BANK = 0x10000011u;
+        public const uint DR_RESOURCE_TYPE_IGC_CURVE = 0x10000012u;
+        public const uint DR_RESOURCE_TYPE_MODEL_BLEND_TARGET = 0x10000015u;
+        public const uint DR_RESOURCE_TYPE_BULLET = 0x10000016u;
+        public const uint DR_RESOURCE_TYPE_BONE_OFFSET = 0x10000017u;
+        public const uint DR_RESOURCE_TYPE_EFFECT_SHADER = 0x10000018u;
+        public const uint DR_RESOURCE_TYPE_MATERIAL = 0x10000019u;
+        public const uint DR_RESOURCE_TYPE_EFFECT_MODEL = 0x1000001au;
+        public const uint DR_RESOURCE_TYPE_LMA = 0x1000001bu;
         
 
         /// <summary>
