@@ -460,13 +460,13 @@ namespace ZalviDor.BattleCore
         {
             // The engine exposes exactly four buff slots; an index outside 0 to 3 returns null
             // without calling into native code.
-            if (index < 0 || index >= 4)
+            if (index < 0 || index >= Constants.BUFF_NUM)
                 return null;
 
             if (m_buff_info == null)
             {
-                m_buff_info = new BuffInfo[4];
-                for (int i = 0; i < 4; ++i )
+                m_buff_info = new BuffInfo[Constants.BUFF_NUM];
+                for (int i = 0; i < Constants.BUFF_NUM; ++i )
                 {
                     m_buff_info[i] = new BuffInfo();
                 }

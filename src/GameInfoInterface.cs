@@ -259,10 +259,10 @@ namespace ZalviDor.BattleCore
             public int m_level;
 
             /// <summary>
-            /// Marshalled inline as exactly 9 shorts; an array of any other length does not match
-            /// the native layout.
+            /// Marshalled inline as exactly Constants.CARD_MAX shorts; an array of any other length does
+            /// not match the native layout.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 9)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Constants.CARD_MAX)]
             public short[] waza_type;
         };
         /// <summary>
