@@ -206,12 +206,8 @@ static void load_resource(const LoadRequest *request)
         EXT_CALL(display_debug_string_one_time, 3.0f, COLOR_RED, message);
         return;
     }
-    void *copy = malloc(size ? size : 1);
-    if (size)
-        memcpy(copy, memory, size);
     EXT_CALL(free_memory, memory);
     output_tty("loaded %s (%u bytes)", request->name, size);
-    free(copy);
 }
 
 void BattleCoreStub_Frame(void)
